@@ -16,10 +16,10 @@ public class GameTests
         Play.Do("wait 1");
     }
 
-    // The first square at or after from with this code.
-    private static int Square(int code, int from = 1)
+    // The first square after the start with this code.
+    private static int Square(int code)
     {
-        int i = from;
+        int i = 1;
         while (Game_Main.mapp[i, 2] != code)
             i++;
         return i;
