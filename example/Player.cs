@@ -164,13 +164,12 @@ public static class Player
         return Make(name, x, y, sprite).AddComponent<T>();
     }
 
-    // A button with a box collider of w x h pixels, found by its tag.
-    private static GameObject Button(string name, float x, float y, float w = 64, float h = 24, string tag = null)
+    // A button with a box collider of w x h pixels, tagged with its name.
+    private static void Button(string name, float x, float y, float w = 64, float h = 24)
     {
         GameObject o = Make(name, x, y, name);
-        o.tag = tag ?? name;
+        o.tag = name;
         o.AddComponent<BoxCollider2D>().size = new Vector2(w * 0.01f, h * 0.01f);
-        return o;
     }
 
     private static void Label(string name, float x, float y)

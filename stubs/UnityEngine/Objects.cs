@@ -72,7 +72,7 @@ namespace UnityEngine
     {
         public Transform parent;
         public Vector3 localPosition;
-        public Vector3 localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        public Vector3 localScale;
 
         // A child's position follows its parent's.
         public Vector3 position
