@@ -409,7 +409,7 @@ public class Game_Main : MonoBehaviour
 								gamec = 1 * 32 + 1;
 							} else {
 								gamef = 1;
-								gamec = 3 * 25 + 3;;
+								gamec = 3 * 25 + 3;
 							}
 						}
 					}
@@ -569,7 +569,7 @@ public class Game_Main : MonoBehaviour
 								gamec = 1 * 32 + 1;
 							} else {
 								gamef = 1;
-								gamec = 3 * 25 + 3;;
+								gamec = 3 * 25 + 3;
 							}
 						}
 						break;
@@ -723,7 +723,7 @@ public class Game_Main : MonoBehaviour
 							gamec = 1 * 32 + 1;
 						} else {
 							gamef = 1;
-							gamec = 3 * 25 + 3;;
+							gamec = 3 * 25 + 3;
 						}
 					}
 				}
@@ -753,7 +753,7 @@ public class Game_Main : MonoBehaviour
 							gamec = 1 * 32 + 1;
 						} else {
 							gamef = 1;
-							gamec = 3 * 25 + 3;;
+							gamec = 3 * 25 + 3;
 						}
 					}
 				}
@@ -790,7 +790,7 @@ public class Game_Main : MonoBehaviour
 							gamec = 1 * 32 + 1;
 						} else {
 							gamef = 1;
-							gamec = 3 * 25 + 3;;
+							gamec = 3 * 25 + 3;
 						}
 					}
 				}
