@@ -138,7 +138,7 @@ public class SSel_ButtonCtrl: MonoBehaviour
             //マウスボタンが押されたら、オブジェクト検索を開始して
             //もしオブジェクトが見つかったら、タグを見てスクリプトを切り替え。記載のないタグのオブジェクトなら処理しない
             if (Input.GetMouseButtonDown(0)){
-                tp = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition); // クリックされた場所(座標)取得
+                tp = Camera.main.ScreenToWorldPoint(Input.mousePosition); // クリックされた場所(座標)取得
                 col = Physics2D.OverlapPoint(tp);   // 上記座標にオブジェクトがあるか確認
 
                 if(col != null){
