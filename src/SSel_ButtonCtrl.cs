@@ -13,7 +13,6 @@ public class SSel_ButtonCtrl: MonoBehaviour
     private    int pbc;
     private    float scrx;
     private    float scry;
-    private    float scrz;
     private    Vector2 tp;
     private    Collider2D col;
 
@@ -117,7 +116,6 @@ public class SSel_ButtonCtrl: MonoBehaviour
         //オブジェクトの座標取得
         scrx = this.transform.position.x;
         scry = this.transform.position.y;
-        scrz = this.transform.position.z;
 
         //オブジェクトの移動(ゆっくり斜め左上に移動)
         scrx = scrx - 0.010f;

@@ -16,7 +16,6 @@ public class STest_ButtonCtrl: MonoBehaviour
     private    int pbc;
     private    float scrx;
     private    float scry;
-    private    float scrz;
 
     //CharParent参照用
     private    CharParent charPBGM;
@@ -74,7 +73,6 @@ public class STest_ButtonCtrl: MonoBehaviour
         //オブジェクトの座標取得
         scrx = this.transform.position.x;
         scry = this.transform.position.y;
-        scrz = this.transform.position.z;
 
         //オブジェクトの移動(ゆっくり斜め左上に移動)
         scrx = scrx - 0.010f;
