@@ -884,8 +884,8 @@ public class Game_Main : MonoBehaviour
 					charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - ((charag [i] - 1) * 2 - 2);
 				}
 			} else {
-				charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox) + (i % 2 * 8 + 4)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy) + (Mathf.FloorToInt (i / 2) * 8 + 4)) * 0.01f, 0.0f);
-				charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - Mathf.FloorToInt (i / 2);
+				charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox) + (i % 2 * 8 + 4)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy) + (i / 2 * 8 + 4)) * 0.01f, 0.0f);
+				charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - i / 2;
 			}
 		}
 		// Flags start at a fixed parking position each time. Only flags for ranks already taken
