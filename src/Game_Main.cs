@@ -353,8 +353,8 @@ public class Game_Main : MonoBehaviour
 				// マス表示中
 				gamec--;
 				if (gamec == 3 * 20 + 1) {
-						popupwGO.SetActive (true);
-						popupwGO.transform.localScale = new Vector3 (0.80f, 0.48f, 0.0f);
+					popupwGO.SetActive (true);
+					popupwGO.transform.localScale = new Vector3 (0.80f, 0.48f, 0.0f);
 					if (1 <= mapp [charam [turn], 2] && mapp [charam [turn], 2] < 11) {
 						soundM.sePlay (10, 0.75f);
 						if (mapp [charam [turn], 2] == 10) {
@@ -516,9 +516,9 @@ public class Game_Main : MonoBehaviour
 						if (clk) {
 							if (rultn == 9) {
 								soundM.bgmPlay (11, 0.5f);
-							// Landing on "back to start" holds a longer pause (270 frames) before
-							// applying it. The other results wait 75 frames.
-							gamec = 3 * 90 + 0;
+								// Landing on "back to start" holds a longer pause (270 frames) before
+								// applying it. The other results wait 75 frames.
+								gamec = 3 * 90 + 0;
 							} else {
 								soundM.bgmPlay (10, 0.5f);
 								gamec = 3 * 25 + 0;
@@ -548,7 +548,7 @@ public class Game_Main : MonoBehaviour
 						gamec = 3 * 15 + 1;
 						otherc [0] = -3;
 						otherc [1] = 1;
-					break;
+						break;
 					case 2:
 						charaw [turn] += 1;
 						charaGO [turn].GetComponent<SpriteRenderer> ().sprite = charaChr [turn * 3 + 2];
@@ -875,11 +875,13 @@ public class Game_Main : MonoBehaviour
 			if (mapp [charam [i], 2] == 25) {
 				// sortingOrder = 299 - y × 2 so that lower rows draw in front. The small
 				// per-player term orders players on the same square.
-				charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox) + (i % 2 * 20 - 2)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy) + (i * 16 - 28)) * 0.01f, 0.0f);				charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - (i * 2 - 2);
+				charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox) + (i % 2 * 20 - 2)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy) + (i * 16 - 28)) * 0.01f, 0.0f);
+				charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - (i * 2 - 2);
 			} else if (mapp [charam [i], 2] == 26) {
 				if (charag [i] == 0) {
 					charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy)) * 0.01f, 0.0f);
-					charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2;				} else {
+					charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2;
+				} else {
 					charaGO [i].transform.position = new Vector3 (((mapp [charam [i], 0] * 16 - ox) + ((charag [i] - 1) % 2 * 20 - 2)) * 0.01f, ((mapp [charam [i], 1] * 16 - oy) + ((charag [i] - 1) * 16 - 28)) * 0.01f, 0.0f);
 					charaGO [i].GetComponent<SpriteRenderer> ().sortingOrder = 299 - mapp [charam [i], 1] * 2 - ((charag [i] - 1) * 2 - 2);
 				}
