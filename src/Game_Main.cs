@@ -154,7 +154,7 @@ public class Game_Main : MonoBehaviour
 		gamef = 0;
 		// Countdown of 241 frames: the first decrement gives 240 ("3"), then 180 ("2"), 120 ("1")
 		// and 60 ("START!"). Phase 0 only ticks once the fade-in has ended.
-		gamec = 3 * 80 + 1;
+		gamec = 4 * 60 + 1;
 		pausef = false;
 		quitf = false;
 		FadeChange.isFadeIn = true;
@@ -198,7 +198,7 @@ public class Game_Main : MonoBehaviour
 				// 開始処理中
 				if (!FadeChange.isFadeIn) {
 					gamec--;
-					if (gamec == 3 * 80) {
+					if (gamec == 4 * 60) {
 						soundM.sePlay (0, 0.75f);
 						cdcpGO.transform.position = new Vector3 (0.0f, 0.0f, 0.0f);
 						cdcpCP.SetText ("3", 0.875f, 0.875f, 0.25f);
@@ -218,7 +218,7 @@ public class Game_Main : MonoBehaviour
 						cdcpCP.ClrText ();
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
@@ -342,7 +342,7 @@ public class Game_Main : MonoBehaviour
 						}
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
@@ -406,7 +406,7 @@ public class Game_Main : MonoBehaviour
 							}
 							if (charaw [turn] > 0) {
 								gamef = 2;
-								gamec = 1 * 32 + 1;
+								gamec = 3 * 10 + 3;
 							} else {
 								gamef = 1;
 								gamec = 3 * 25 + 3;
@@ -566,7 +566,7 @@ public class Game_Main : MonoBehaviour
 							}
 							if (charaw [turn] > 0) {
 								gamef = 2;
-								gamec = 1 * 32 + 1;
+								gamec = 3 * 10 + 3;
 							} else {
 								gamef = 1;
 								gamec = 3 * 25 + 3;
@@ -651,7 +651,7 @@ public class Game_Main : MonoBehaviour
 						}
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
@@ -720,7 +720,7 @@ public class Game_Main : MonoBehaviour
 						}
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
@@ -750,7 +750,7 @@ public class Game_Main : MonoBehaviour
 						}
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
@@ -787,7 +787,7 @@ public class Game_Main : MonoBehaviour
 						}
 						if (charaw [turn] > 0) {
 							gamef = 2;
-							gamec = 1 * 32 + 1;
+							gamec = 3 * 10 + 3;
 						} else {
 							gamef = 1;
 							gamec = 3 * 25 + 3;
